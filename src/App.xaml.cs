@@ -18,14 +18,15 @@ namespace TicketVerifierApp
 
             InitializeComponent();
 
-            // Any ApiClient that sends "Unauthorized" brings the user back to the login route.
-            // Navigation is moved to the main thread because the message may come from a
-            // background continuation.
+            // Any ApiClient that sends "Unauthorized" brings the user back to MainPage and the login
+            // popup, which tapping outside cannot close. Navigation is moved to the main thread
+            // because the message may come from a background continuation.
             MessagingCenter.Subscribe<ApiClient>(this, "Unauthorized", async (sender) =>
             {
                 await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
-                    await Shell.Current.GoToAsync("//LoginPage");
+                    await Shell.Current.GoToAsync("//MainPage");
+                    await _popupService.ShowPopupAsync<ViewModels.LoginViewModel>(shell, new PopupOptions { CanBeDismissedByTappingOutsideOfPopup = false });
                 });
             });
         }

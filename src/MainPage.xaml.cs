@@ -1,0 +1,12 @@
+using TicketVerifierApp.ViewModels;
+
+namespace TicketVerifierApp;
+
+public partial class MainPage : ContentPage
+{
+    public MainPage(MainViewModel vm)
+    {
+        InitializeComponent();
+        BindingContext = vm;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TicketVerifierApp.Models
+{
+    public class LoginResponse
+    {
+        public string Token { get; set; } = "";
+    }
+}
