@@ -1,0 +1,1 @@
+TicketServer.TicketServerApp.Build(args).Run();
