@@ -45,7 +45,6 @@ public partial class LoginViewModel : ObservableObject
             _settings.JwtToken = response.Token;
             _settings.LoggedInUserName = Username;
             await _settings.SaveAsync();
-            ErrorMessage = null;
             await _popupService.ClosePopupAsync(Shell.Current);
         }
         catch (Exception ex)
