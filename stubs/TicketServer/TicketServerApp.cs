@@ -45,15 +45,10 @@ public static class TicketServerApp
             if (!data.Gates.Any(g => g.GateNumber == verification.GateNumber && g.Owner == user))
                 return Verified(false, "To nie jest Twoja bramka.");
             var entering = verification.InputType == "IN";
+            // Add fails while the ticket is inside, Remove while it is outside: then nothing flips.
             lock (inside)
-            {
-                if (inside.Contains(verification.QrCode) == entering)
+                if (!(entering ? inside.Add(verification.QrCode) : inside.Remove(verification.QrCode)))
                     return Verified(false, entering ? "Bilet jest już na terenie." : "Bilet nie jest na terenie.");
-                if (entering)
-                    inside.Add(verification.QrCode);
-                else
-                    inside.Remove(verification.QrCode);
-            }
             return Verified(true, entering ? "Wejście zarejestrowane." : "Wyjście zarejestrowane.");
         });
 
