@@ -83,17 +83,14 @@ namespace TicketVerifierApp
                 {
                     if (string.IsNullOrWhiteSpace(settings.ApiUrl))
                     {
-                        var result = await _popupService.ShowPopupAsync<ViewModels.ApiConfigViewModel>(shell, new PopupOptions
+                        await _popupService.ShowPopupAsync<ViewModels.ApiConfigViewModel>(shell, new PopupOptions
                         {
                             CanBeDismissedByTappingOutsideOfPopup = false
                         });
 
-                        // If the popup was closed by tapping outside, the whole sequence runs
-                        // again, starting with reloading settings.
-                        if (result.WasDismissedByTappingOutsideOfPopup)
-                        {
-                            InitializeAppAsync(window);
-                        }
+                        // Once the popup is closed, the whole sequence runs again, starting with
+                        // reloading settings, so the token check follows the saved address.
+                        InitializeAppAsync(window);
                     }
                     else if (string.IsNullOrWhiteSpace(settings.JwtToken))
                     {
@@ -121,7 +118,7 @@ namespace TicketVerifierApp
 
         private async Task ShowFatalErrorAsync(string title, string message)
         {
-            await MainPage?.DisplayAlert(title, message, "Zamknij");
+            await (MainPage ?? shell).DisplayAlert(title, message, "Zamknij");
             // The process is killed once the alert is closed, so the app does not keep running
             // after a fatal startup error.
             System.Diagnostics.Process.GetCurrentProcess().Kill();

@@ -20,7 +20,7 @@ public class AuthHandler : DelegatingHandler
     /// Static, so it is shared by every handler instance; a second 401 arriving while the popup is
     /// up gets its 401 back unchanged.
     /// </summary>
-    private static bool _isLoginPopupOpen;
+    private static int _isLoginPopupOpen;
 
     public AuthHandler(IPopupService popupService, ISettingsService settings)
     {
@@ -42,12 +42,10 @@ public class AuthHandler : DelegatingHandler
             return response;
         }
 
-        if (_isLoginPopupOpen)
+        if (Interlocked.Exchange(ref _isLoginPopupOpen, 1) == 1)
         {
             return response;
         }
-
-        _isLoginPopupOpen = true;
 
         try
         {
@@ -65,6 +63,7 @@ public class AuthHandler : DelegatingHandler
                 } while (!popupDismissed);
             });
 
+            response.Dispose();
             // A sent request message cannot be sent again, so the retry goes out as a new message.
             var clonedRequest = CloneRequest(request);
             clonedRequest.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _settings.JwtToken);
@@ -73,7 +72,7 @@ public class AuthHandler : DelegatingHandler
         finally
         {
             // Cleared even when the retry throws, so a later 401 can open the popup again.
-            _isLoginPopupOpen = false;
+            _isLoginPopupOpen = 0;
         }
     }
 

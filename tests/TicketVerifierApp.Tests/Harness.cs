@@ -34,7 +34,7 @@ static class Harness
         _server = StartServer(url);
     }
 
-    /// <summary>A first start with no settings, the API address saved, then a restart to the login popup.</summary>
+    /// <summary>A first start with no settings, the API address saved, then the login popup.</summary>
     public static Phone AtLogin()
     {
         if (Directory.Exists(DataHome))
@@ -42,8 +42,6 @@ static class Harness
         var phone = Phone.Start();
         phone.WaitFor("Adres API:");
         phone.Type("1 " + Url, "2");
-        phone.WaitFor(Main);
-        phone = Phone.Start();
         phone.WaitFor("Zaloguj");
         return phone;
     }
