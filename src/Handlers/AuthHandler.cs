@@ -51,16 +51,16 @@ public class AuthHandler : DelegatingHandler
         {
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
-                bool popupDismissed = false;
+                bool loginCompleted = false;
                 // Loops until the popup closes without an outside tap and a non-blank token is
                 // saved, so the retry always carries a token.
                 do
                 {
                     var result = await _popupService.ShowPopupAsync<LoginViewModel>(Shell.Current);
 
-                    popupDismissed = !result.WasDismissedByTappingOutsideOfPopup &&
+                    loginCompleted = !result.WasDismissedByTappingOutsideOfPopup &&
                                      !string.IsNullOrWhiteSpace(_settings.JwtToken);
-                } while (!popupDismissed);
+                } while (!loginCompleted);
             });
 
             response.Dispose();
